@@ -95,14 +95,18 @@ public class GamePlayTests
 
     }
 
-    [Fact]
-    public void RainStaysInWeatherOneAndModeFourSpawnsNoTraffic()
+    [Theory]
+    [InlineData(1, 0)]
+    [InlineData(3, 2)]
+    [InlineData(4, -1)]
+    public void ModePicksItsTrafficSpawnerAndWeatherOneKeepsTheRain(int mode, int spawners)
     {
 
-        GamePlay game = Ride("WeatherGame=1", "Mode=4");
+        GamePlay game = Ride("WeatherGame=1", "Mode=" + mode, "SelectedVehicle=2");
+        GameObject[][] sets = { game.carSpawnerMode1, game.carSpawnerMode2, game.carSpawnerMode3 };
 
         Assert.Equal(new[] { true, true, true }, Active(game.rains));
-        Assert.DoesNotContain(true, Active(game.carSpawnerMode1.Concat(game.carSpawnerMode2).Concat(game.carSpawnerMode3).ToArray()));
+        Assert.Equal(Enumerable.Range(0, 9).Select(i => i == spawners * 3 + 2), sets.SelectMany(Active));
 
     }
 
@@ -210,7 +214,7 @@ public class GamePlayTests
 
         Host.Send(game, "Pause");
         Host.Send(game, "RestartEnter");
-        Host.Send(game, "1");
+        Host.Send(game, "0.3");
 
         Assert.Equal(0, Time.timeScale);
         Assert.True(game.PausePanel.activeSelf);
