@@ -228,7 +228,7 @@ public class GamePlay : MonoBehaviour
                 Vehicles[0].transform.GetChild(1).transform.GetChild(0).gameObject.SetActive(true);
 
                 canvas.transform.SetParent(Vehicles[0].transform.GetChild(1).transform);
-                canvas.GetComponent<Canvas>().worldCamera = Camera.main;
+                canvas.worldCamera = Camera.main;
                 canvas.GetComponent<RectTransform>().anchoredPosition3D = new Vector3(0, 0.6f, 1.3f);
 
                 head = FindObjectOfType(typeof(CardboardHead)) as CardboardHead;
@@ -271,7 +271,7 @@ public class GamePlay : MonoBehaviour
                 Vehicles[1].transform.GetChild(1).transform.GetChild(0).gameObject.SetActive(true);
 
                 canvas.transform.SetParent(Vehicles[1].transform.GetChild(1).transform);
-                canvas.GetComponent<Canvas>().worldCamera = Camera.main;
+                canvas.worldCamera = Camera.main;
                 canvas.GetComponent<RectTransform>().anchoredPosition3D = new Vector3(0, 1.25f, 1.3f);
 
                 head = FindObjectOfType(typeof(CardboardHead)) as CardboardHead;
@@ -311,7 +311,7 @@ public class GamePlay : MonoBehaviour
                 Vehicles[2].transform.GetChild(1).transform.GetChild(0).gameObject.SetActive(true);
 
                 canvas.transform.SetParent(Vehicles[2].transform.GetChild(1).transform);
-                canvas.GetComponent<Canvas>().worldCamera = Camera.main;
+                canvas.worldCamera = Camera.main;
                 canvas.GetComponent<RectTransform>().anchoredPosition3D = new Vector3(0, 1.4f, 1.3f);
 
                 head = FindObjectOfType(typeof(CardboardHead)) as CardboardHead;
