@@ -225,9 +225,9 @@ public class GamePlay : MonoBehaviour
             if (PlayerPrefs.GetInt("VR") == 1)
             {
 
-                Vehicles[0].transform.GetChild(1).transform.GetChild(0).gameObject.SetActive(true);
+                Vehicles[0].transform.GetChild(1).GetChild(0).gameObject.SetActive(true);
 
-                canvas.transform.SetParent(Vehicles[0].transform.GetChild(1).transform);
+                canvas.transform.SetParent(Vehicles[0].transform.GetChild(1));
                 canvas.worldCamera = Camera.main;
                 canvas.GetComponent<RectTransform>().anchoredPosition3D = new Vector3(0, 0.6f, 1.3f);
 
@@ -268,9 +268,9 @@ public class GamePlay : MonoBehaviour
             if (PlayerPrefs.GetInt("VR") == 1)
             {
 
-                Vehicles[1].transform.GetChild(1).transform.GetChild(0).gameObject.SetActive(true);
+                Vehicles[1].transform.GetChild(1).GetChild(0).gameObject.SetActive(true);
 
-                canvas.transform.SetParent(Vehicles[1].transform.GetChild(1).transform);
+                canvas.transform.SetParent(Vehicles[1].transform.GetChild(1));
                 canvas.worldCamera = Camera.main;
                 canvas.GetComponent<RectTransform>().anchoredPosition3D = new Vector3(0, 1.25f, 1.3f);
 
@@ -308,9 +308,9 @@ public class GamePlay : MonoBehaviour
             if (PlayerPrefs.GetInt("VR") == 1)
             {
 
-                Vehicles[2].transform.GetChild(1).transform.GetChild(0).gameObject.SetActive(true);
+                Vehicles[2].transform.GetChild(1).GetChild(0).gameObject.SetActive(true);
 
-                canvas.transform.SetParent(Vehicles[2].transform.GetChild(1).transform);
+                canvas.transform.SetParent(Vehicles[2].transform.GetChild(1));
                 canvas.worldCamera = Camera.main;
                 canvas.GetComponent<RectTransform>().anchoredPosition3D = new Vector3(0, 1.4f, 1.3f);
 
